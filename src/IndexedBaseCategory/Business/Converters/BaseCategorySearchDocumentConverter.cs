@@ -1,5 +1,4 @@
 using GALREVAN.BaseService.Entities;
-using GALREVAN.Framework.Common.Exceptions;
 using GALREVAN.IndexedBaseCategory.Business.Converters;
 using GALREVAN.SearchService.Business;
 using GALREVAN.SearchService.Common;

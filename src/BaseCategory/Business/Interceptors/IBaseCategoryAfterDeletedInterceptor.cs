@@ -1,0 +1,10 @@
+using GALREVAN.BaseService.Entities;
+using GALREVAN.Framework.Business;
+
+namespace GALREVAN.BaseCategory.Business.Interceptors;
+
+public interface IBaseCategoryAfterDeletedInterceptor
+{
+    int Order { get; set; }
+    Task Intercept(Guid applicationId, BaseCategoryEntity category, RequestUser actor);
+}

@@ -1,0 +1,9 @@
+namespace GALREVAN.Framework.Business;
+
+/// <summary>
+/// The user on whose behalf a request is made.
+/// </summary>
+public class RequestUser
+{
+    public Guid Id { get; set; }
+}
