@@ -1,3 +1,5 @@
+using ElasticSearch;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -54,3 +56,16 @@ public class LogRecorder : ILoggerProvider, ILogger
     }
 }
 
+/// <summary>
+/// The Elasticsearch stand-in, started once on a free loopback port for the tests that search.
+/// </summary>
+public sealed class ElasticSearchFixture : IAsyncLifetime
+{
+    private readonly WebApplication _server = ElasticSearchStub.Create("--urls", "http://127.0.0.1:0");
+
+    public string Url => _server.Urls.First();
+
+    public Task InitializeAsync() => _server.StartAsync();
+
+    public async Task DisposeAsync() => await _server.DisposeAsync();
+}
