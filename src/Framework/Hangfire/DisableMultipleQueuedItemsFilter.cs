@@ -16,9 +16,9 @@ public class DisableMultipleQueuedItemsFilter : JobFilterAttribute, IClientFilte
         var arguments = InvocationData.SerializeJob(context.Job).Arguments;
         context.Canceled = monitoringApi.Queues().Any(queue => monitoringApi
             .EnqueuedJobs(queue.Name, 0, (int)queue.Length)
-            .Select(x => x.Value.Job)
-            .Any(job => job != null && job.Type == context.Job.Type && job.Method == context.Job.Method &&
-                        InvocationData.SerializeJob(job).Arguments == arguments));
+            .Select(x => x.Value)
+            .Any(enqueued => enqueued is { InEnqueuedState: true, Job: { } job } && job.Type == context.Job.Type &&
+                             job.Method == context.Job.Method && InvocationData.SerializeJob(job).Arguments == arguments));
     }
 
     public void OnCreated(CreatedContext context)
