@@ -48,8 +48,8 @@ public static class ElasticSearchStub
         {
             lock (indices)
             {
-                var deleted = indices.TryGetValue(index, out var documents) && documents.Remove(id);
-                return Results.Json(Written(index, id, deleted ? "deleted" : "not_found"), statusCode: deleted ? 200 : 404);
+                var result = Remove(indices, index, id);
+                return Results.Json(Written(index, id, result), statusCode: result == "deleted" ? 200 : 404);
             }
         });
         app.MapPost("/{index}/_bulk", async (string index, HttpRequest request) =>
@@ -65,7 +65,7 @@ public static class ElasticSearchStub
                     var target = meta?["_index"]?.GetValue<string>() ?? index;
                     var id = meta?["_id"]?.GetValue<string>() ?? Guid.NewGuid().ToString();
                     var result = action == "delete"
-                        ? indices.TryGetValue(target, out var documents) && documents.Remove(id) ? "deleted" : "not_found"
+                        ? Remove(indices, target, id)
                         : Store(indices, target, id, JsonNode.Parse(lines.Dequeue())!.AsObject());
                     var item = JsonSerializer.SerializeToNode(Written(target, id, result))!.AsObject();
                     item["status"] = result == "created" ? 201 : result == "not_found" ? 404 : 200;
@@ -134,6 +134,11 @@ public static class ElasticSearchStub
         var result = documents.ContainsKey(id) ? "updated" : "created";
         documents[id] = document;
         return result;
+    }
+
+    private static string Remove(Dictionary<string, Dictionary<string, JsonObject>> indices, string index, string id)
+    {
+        return indices.TryGetValue(index, out var documents) && documents.Remove(id) ? "deleted" : "not_found";
     }
 
     private static object Written(string index, string id, string result)

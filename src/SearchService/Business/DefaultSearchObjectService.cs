@@ -1,4 +1,5 @@
 using Nest;
+using GALREVAN.Framework.ElasticSearch.Configs;
 using GALREVAN.SearchService.Entities;
 
 namespace GALREVAN.SearchService.Business;
@@ -17,37 +18,36 @@ public class DefaultSearchObjectService<T> : ISearchObjectService<T>
         _objectIndexer = objectIndexer;
     }
 
-    public async Task<IndexResponse?> IndexAsync(Guid applicationId, T obj)
+    public Task<IndexResponse?> IndexAsync(Guid applicationId, T obj)
     {
-        var settings = _searchSettingResolver.GetSetting(applicationId.ToString());
-        if (settings == null)
-        {
-            return null;
-        }
-
-        var response = await _objectIndexer.IndexAsync(settings, await _searchDocumentConverter.ConvertAsync(obj));
-        return response.IsValid ? response : null;
+        return WriteAsync(applicationId,
+            async settings => await _objectIndexer.IndexAsync(settings, await _searchDocumentConverter.ConvertAsync(obj)));
     }
 
-    public async Task<BulkResponse?> IndexAsync(Guid applicationId, IEnumerable<T> objs)
+    public Task<BulkResponse?> IndexAsync(Guid applicationId, IEnumerable<T> objs)
     {
-        var settings = _searchSettingResolver.GetSetting(applicationId.ToString());
-        if (settings == null)
+        return WriteAsync(applicationId, async settings =>
         {
-            return null;
-        }
+            var documents = new List<SearchDocumentResponseModel>();
+            foreach (var obj in objs)
+            {
+                documents.Add(await _searchDocumentConverter.ConvertAsync(obj));
+            }
 
-        var documents = new List<SearchDocumentResponseModel>();
-        foreach (var obj in objs)
-        {
-            documents.Add(await _searchDocumentConverter.ConvertAsync(obj));
-        }
-
-        var response = await _objectIndexer.IndexManyAsync(settings, documents);
-        return response.IsValid ? response : null;
+            return await _objectIndexer.IndexManyAsync(settings, documents);
+        });
     }
 
-    public async Task<DeleteResponse?> DeleteAsync(Guid applicationId, Guid id)
+    public Task<DeleteResponse?> DeleteAsync(Guid applicationId, Guid id)
+    {
+        return WriteAsync(applicationId, settings => _objectIndexer.DeleteAsync(settings, id.ToString()));
+    }
+
+    /// <summary>
+    /// Runs the write with the application's settings; null where it has none or the answer is not valid.
+    /// </summary>
+    private async Task<TResponse?> WriteAsync<TResponse>(Guid applicationId,
+        Func<ElasticSearchSettings, Task<TResponse>> write) where TResponse : class, IResponse
     {
         var settings = _searchSettingResolver.GetSetting(applicationId.ToString());
         if (settings == null)
@@ -55,7 +55,7 @@ public class DefaultSearchObjectService<T> : ISearchObjectService<T>
             return null;
         }
 
-        var response = await _objectIndexer.DeleteAsync(settings, id.ToString());
+        var response = await write(settings);
         return response.IsValid ? response : null;
     }
 }
