@@ -152,6 +152,18 @@ public class SearchTests : IClassFixture<ElasticSearchFixture>
             mapped.CreatedByUserId));
         Assert.Equal(saved.CreatedOnDate!.Value, mapped.CreatedOnDate!.Value.ToUniversalTime(), TimeSpan.FromSeconds(1));
         Assert.Empty(mapped.MetadataContentObjs);
+
+        var document = await services.GetRequiredService<ISearchDocumentConverter<BaseCategoryEntity>>().ConvertAsync(saved);
+        document.Id = Guid.NewGuid().ToString();
+        foreach (var key in new[] { "Code", "ParentId", "CreatedOnDate" })
+        {
+            document.AdditionProperties[key] = null!;
+        }
+        await services.GetRequiredService<IObjectIndexer<BaseCategoryEntity>>().IndexAsync(
+            services.GetRequiredService<IElasticSearchSettingResolver>().GetSetting(_applicationId.ToString())!, document);
+        var withNulls = Assert.Single((await Search(service, _applicationId,
+            new BaseCategoryQueryModel { Id = Guid.Parse(document.Id) }, "Fruit")).Content);
+        Assert.Equal(("APL", null, null), (withNulls.Code, withNulls.ParentId, withNulls.CreatedOnDate));
     }
 
     [Fact]

@@ -137,46 +137,45 @@ namespace GALREVAN.FileManagementService.Business.Nodes
                 }
             }
             // Code overrides document.Code set above, but only when non-empty, so an empty stored
-            // code never blanks the top-level one. Unlike the parses above, ToString is called
-            // without a null check, so a key present with a null value throws here.
+            // code never blanks the top-level one; a key present with a null value is skipped.
             if (document.AdditionProperties.TryGetValue("Code", out var codeValue))
             {
-                if (!string.IsNullOrEmpty(codeValue.ToString()))
+                if (!string.IsNullOrEmpty(codeValue?.ToString()))
                 {
                     category.Code = codeValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("CompleteCode", out var completeCodeValue))
             {
-                if (!string.IsNullOrEmpty(completeCodeValue.ToString()))
+                if (!string.IsNullOrEmpty(completeCodeValue?.ToString()))
                 {
                     category.CompleteCode = completeCodeValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("CompletePath", out var completePathValue))
             {
-                if (!string.IsNullOrEmpty(completePathValue.ToString()))
+                if (!string.IsNullOrEmpty(completePathValue?.ToString()))
                 {
                     category.CompletePath = completePathValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("CompleteName", out var completeNameValue))
             {
-                if (!string.IsNullOrEmpty(completeNameValue.ToString()))
+                if (!string.IsNullOrEmpty(completeNameValue?.ToString()))
                 {
                     category.CompleteName = completeNameValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("DisplayName", out var displayNameValue))
             {
-                if (!string.IsNullOrEmpty(displayNameValue.ToString()))
+                if (!string.IsNullOrEmpty(displayNameValue?.ToString()))
                 {
                     category.DisplayName = displayNameValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("Detail", out var detailValue))
             {
-                if (!string.IsNullOrEmpty(detailValue.ToString()))
+                if (!string.IsNullOrEmpty(detailValue?.ToString()))
                 {
                     category.Detail = detailValue.ToString();
                 }
@@ -185,14 +184,14 @@ namespace GALREVAN.FileManagementService.Business.Nodes
             // document.Description.
             if (document.AdditionProperties.TryGetValue("Description", out var descriptionValue))
             {
-                if (!string.IsNullOrEmpty(descriptionValue.ToString()))
+                if (!string.IsNullOrEmpty(descriptionValue?.ToString()))
                 {
                     category.Description = descriptionValue.ToString();
                 }
             }
             if (document.AdditionProperties.TryGetValue("MetaContentType", out var metaContentTypeValue))
             {
-                if (!string.IsNullOrEmpty(metaContentTypeValue.ToString()))
+                if (!string.IsNullOrEmpty(metaContentTypeValue?.ToString()))
                 {
                     category.MetaContentType = metaContentTypeValue.ToString();
                 }
@@ -200,14 +199,14 @@ namespace GALREVAN.FileManagementService.Business.Nodes
 
             if (document.AdditionProperties.TryGetValue("LastModifiedByUserId", out var lastModifiedByUserIdValue))
             {
-                if (System.Guid.TryParse(lastModifiedByUserIdValue.ToString(), out System.Guid lastModifiedByUserId))
+                if (System.Guid.TryParse(lastModifiedByUserIdValue?.ToString(), out System.Guid lastModifiedByUserId))
                 {
                     category.LastModifiedByUserId = lastModifiedByUserId;
                 }
             }
             if (document.AdditionProperties.TryGetValue("CreatedByUserId", out var createdByUserIdValue))
             {
-                if (System.Guid.TryParse(createdByUserIdValue.ToString(), out System.Guid createdByUserId))
+                if (System.Guid.TryParse(createdByUserIdValue?.ToString(), out System.Guid createdByUserId))
                 {
                     category.CreatedByUserId = createdByUserId;
                 }
@@ -215,7 +214,7 @@ namespace GALREVAN.FileManagementService.Business.Nodes
 
             if (document.AdditionProperties.TryGetValue("ParentId", out var parentIdValue))
             {
-                if (System.Guid.TryParse(parentIdValue.ToString(), out System.Guid parentId))
+                if (System.Guid.TryParse(parentIdValue?.ToString(), out System.Guid parentId))
                 {
                     category.ParentId = parentId;
                 }
@@ -226,7 +225,7 @@ namespace GALREVAN.FileManagementService.Business.Nodes
             // read as March or April depending on the server settings.
             if (document.AdditionProperties.TryGetValue("LastModifiedOnDate", out var lastModifiedOnDateValue))
             {
-                if (System.DateTime.TryParse(lastModifiedOnDateValue.ToString(), out System.DateTime lastModifiedOnDate))
+                if (System.DateTime.TryParse(lastModifiedOnDateValue?.ToString(), out System.DateTime lastModifiedOnDate))
                 {
                     category.LastModifiedOnDate = lastModifiedOnDate;
                 }
@@ -234,7 +233,7 @@ namespace GALREVAN.FileManagementService.Business.Nodes
 
             if (document.AdditionProperties.TryGetValue("CreatedOnDate", out var createdOnDateValue))
             {
-                if (System.DateTime.TryParse(createdOnDateValue.ToString(), out System.DateTime createdOnDate))
+                if (System.DateTime.TryParse(createdOnDateValue?.ToString(), out System.DateTime createdOnDate))
                 {
                     category.CreatedOnDate = createdOnDate;
                 }
