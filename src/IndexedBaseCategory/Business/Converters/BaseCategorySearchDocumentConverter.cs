@@ -33,38 +33,22 @@ public class
     {
         await base.BuildAdditionProperties(document, entity);
         var additionProperties = document.AdditionProperties;
-        string? IsReferencedPropName = null;
-        IsReferencedPropName = "DisplayName";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.DisplayName);
-        IsReferencedPropName = "ParentId";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.ParentId);
-        IsReferencedPropName = "Detail";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.Detail);
-        IsReferencedPropName = "Description";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.Description);
-        IsReferencedPropName = "Status";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.Status);
-        IsReferencedPropName = "MetaContentType";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.MetaContentType);
-        IsReferencedPropName = "CompleteCode";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.CompleteCode);
-        IsReferencedPropName = "CompleteName";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.CompleteName);
-        IsReferencedPropName = "CompletePath";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.CompletePath);
-        IsReferencedPropName = "c_left";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.c_left);
-        IsReferencedPropName = "c_level";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.c_level);
-        IsReferencedPropName = "c_right";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.c_right);
-        IsReferencedPropName = "Order";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.Order);
-        IsReferencedPropName = "IsActive";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.IsActive);
+        TryAddProps(additionProperties, "DisplayName", entity.DisplayName);
+        TryAddProps(additionProperties, "ParentId", entity.ParentId);
+        TryAddProps(additionProperties, "Detail", entity.Detail);
+        TryAddProps(additionProperties, "Description", entity.Description);
+        TryAddProps(additionProperties, "Status", entity.Status);
+        TryAddProps(additionProperties, "MetaContentType", entity.MetaContentType);
+        TryAddProps(additionProperties, "CompleteCode", entity.CompleteCode);
+        TryAddProps(additionProperties, "CompleteName", entity.CompleteName);
+        TryAddProps(additionProperties, "CompletePath", entity.CompletePath);
+        TryAddProps(additionProperties, "c_left", entity.c_left);
+        TryAddProps(additionProperties, "c_level", entity.c_level);
+        TryAddProps(additionProperties, "c_right", entity.c_right);
+        TryAddProps(additionProperties, "Order", entity.Order);
+        TryAddProps(additionProperties, "IsActive", entity.IsActive);
         // IndexedBaseCategoryService filters on this name; renaming it hides or reveals deleted
         // categories in searches.
-        IsReferencedPropName = "IsDeleted";
-        TryAddProps(additionProperties, IsReferencedPropName, entity.IsDeleted);
+        TryAddProps(additionProperties, "IsDeleted", entity.IsDeleted);
     }
 }
